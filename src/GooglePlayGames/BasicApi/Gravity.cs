@@ -1,0 +1,14 @@
+/*
+ * Gravity values are explicit and not consecutive, so their order carries no meaning.
+ */
+namespace GooglePlayGames.BasicApi
+{
+  public enum Gravity
+  {
+    TOP = 48,
+    BOTTOM = 80,
+    LEFT = 3,
+    RIGHT = 5,
+    CENTER_HORIZONTAL = 1
+  }
+}
