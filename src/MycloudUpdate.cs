@@ -35,7 +35,7 @@ public class MycloudUpdate : MonoBehaviour {
         isFarFromMe = false;
 
         // Keeps the x/z ratio so both axes shrink evenly while storms absorb the cloud.
-        scaleRate = (transform.localScale.x / transform.localScale.z);
+        this.scaleRate = (transform.localScale.x / transform.localScale.z);
         mainManager = Camera.main.GetComponent<MainManager> ();
 
         moveSpeed = UnityEngine.Random.Range (0.001f, 0.01f);
