@@ -296,14 +296,14 @@ public static class Scenes
         MainManager mm = cam.AddComponent<MainManager>();
         cam.AddComponent<FPSDisplay>().enabled = false;
 
-        // The map: 200 by 100 with five land areas; earth_west and earth_east hold what lies on
+        // The map: 200 by 100 with five land areas, clear of the storms' spawn areas; earth_west and earth_east hold what lies on
         // each half and move under the storm as the map wraps east-west.
         GameObject earth = Node("earth", null, true, false);
         earth.tag = "TAG_LAND";
         earth.transform.localScale = new Vector3(200, 1, 100);
         Mesh(earth, "mat_earth", new Vector3(1, 0.01f, 1));
         earth.AddComponent<EarthUpdate>();
-        float[,] land = { { -0.3f, 0.3f, 0.15f, 0.2f }, { 0.1f, 0.3f, 0.2f, 0.2f }, { -0.15f, -0.2f, 0.1f, 0.2f }, { 0.35f, 0.05f, 0.1f, 0.2f }, { 0f, -0.35f, 0.15f, 0.1f } };
+        float[,] land = { { -0.2875f, 0.27f, 0.1f, 0.2f }, { 0.0375f, 0.225f, 0.125f, 0.25f }, { 0.225f, 0.24f, 0.15f, 0.28f }, { 0.07f, -0.24f, 0.06f, 0.28f }, { 0.37f, -0.1f, 0.09f, 0.16f } };
         for (int i = 0; i < land.GetLength(0); i++)
             With<BoxCollider>(earth, b => { b.center = new Vector3(land[i, 0], 0, land[i, 1]); b.size = new Vector3(land[i, 2], 1, land[i, 3]); });
         GameObject wave = Node("wave", null, true, false);
