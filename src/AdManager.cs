@@ -46,7 +46,7 @@ public class AdManager : MonoBehaviour {
 
         Dictionary<string, bool> placementIDs = new Dictionary<string, bool>();
 #if UNITY_ANDROID
-        appId = iosPID;
+        appId = androidPID;
         VUNGLE_PID = "YOUR_VUNGLE_PLACEMENT_ID";
         placementIDs = new Dictionary<string, bool> {
             { VUNGLE_PID, false }

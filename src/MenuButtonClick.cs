@@ -241,9 +241,9 @@ public class MenuButtonClick : MonoBehaviour
     {
         // Score and kill totals come from PlayerPrefs; the round value is cut to an int, so 12.9
         // is reported as 12.
-        reportHighScore(PlayerPrefs.GetInt("hurc_prefs_score", 0), "LEADERBOARD_ID_SCORE");
-        reportHighScore(PlayerPrefs.GetInt("hurc_prefs_totalkilled", 0), "LEADERBOARD_ID_TOTALKILLED");
-        reportHighScore((int)roundWinds, "LEADERBOARD_ID_ROUNDWINDS");
+        reportHighScore(PlayerPrefs.GetInt("hurc_prefs_score", 0), GPGSIds.leaderboard_high_score);
+        reportHighScore(PlayerPrefs.GetInt("hurc_prefs_totalkilled", 0), GPGSIds.leaderboard_total_kills);
+        reportHighScore((int)roundWinds, GPGSIds.leaderboard_max_wind_speed);
     }
 
     public static void reportHighScore(int score, string category)
