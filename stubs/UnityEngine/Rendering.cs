@@ -94,16 +94,19 @@ namespace UnityEngine
     {
         public float fieldOfView = 60;
 
+        static Camera found;
+
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main
         {
             get
             {
+                if (found != null && found.enabled && found.gameObject.activeInHierarchy && found.gameObject.tag == "MainCamera") return found;
                 foreach (GameObject go in Host.AllObjects())
                     if (go.tag == "MainCamera" && go.activeInHierarchy)
                     {
                         Camera c = go.GetComponent<Camera>();
-                        if (c != null && c.enabled) return c;
+                        if (c != null && c.enabled) return found = c;
                     }
                 return null;
             }
