@@ -13,12 +13,16 @@ using Xunit;
 public static class Game
 {
     public static readonly int RoomPort, ConfigPort;
+    /// <summary>The config file that the config server stand-in serves to the tests.</summary>
+    public static readonly string ConfigFile = Path.Combine(Path.GetTempPath(), "storm-tests", Guid.NewGuid().ToString("N") + ".json");
     public static readonly List<string> Log = new List<string>();
 
     static Game()
     {
         RoomPort = RoomServer.Start(0);
-        ConfigPort = ConfigServer.Start(0, Path.Combine(AppContext.BaseDirectory, "cfg.json"));
+        Directory.CreateDirectory(Path.GetDirectoryName(ConfigFile));
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "cfg.json"), ConfigFile);
+        ConfigPort = ConfigServer.Start(0, ConfigFile);
     }
 
     /// <summary>The config address goes through the config server stand-in, as the README's proxy setting does.</summary>

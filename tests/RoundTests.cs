@@ -87,6 +87,7 @@ public class RoundTests
         Input.Press(new Vector2(740, 360));
         Game.Run(1);
         Assert.True(mm.mineHurc.transform.position.x > start.x + 1);
+        Assert.InRange(Camera.main.transform.position.x - mm.mineHurc.transform.position.x, -0.2f, 0.2f);
         Input.Release();
         Game.Run(1);
         Assert.Null(GameObject.Find("/MainCanvas/Image_ctrl_hurc"));
