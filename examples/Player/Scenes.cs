@@ -129,11 +129,7 @@ public static class Scenes
 
         Prefab("pre_hurc", () =>
         {
-            GameObject go = Node("pre_hurc", null, true, false);
-            go.tag = "TAG_HURC";
-            Mesh(go, "mat_hurc", new Vector3(6, 0.1f, 6));
-            Trigger(go, new Vector3(6, 1, 6));
-            go.AddComponent<Rigidbody>();
+            GameObject go = StormBody("pre_hurc");
             PhotonView view = go.AddComponent<PhotonView>();
             HurcUpdate hu = go.AddComponent<HurcUpdate>();
             HurcNet net = go.AddComponent<HurcNet>();
@@ -210,11 +206,7 @@ public static class Scenes
 
         Prefab("pre_robot", () =>
         {
-            GameObject go = Node("pre_robot", null, true, false);
-            go.tag = "TAG_HURC";
-            Mesh(go, "mat_hurc", new Vector3(6, 0.1f, 6));
-            Trigger(go, new Vector3(6, 1, 6));
-            go.AddComponent<Rigidbody>();
+            GameObject go = StormBody("pre_robot");
             SetStormFields(go.AddComponent<RobotUpdate>());
             Particles("ps_wave", go.transform, true);
             Particles("ps_burst", go.transform, false);
@@ -229,6 +221,17 @@ public static class Scenes
             go.AddComponent<DropUpdate>();
             return go;
         });
+    }
+
+    /// <summary>A storm's body: its mesh, a trigger and a rigidbody, so that it meets what it overlaps.</summary>
+    static GameObject StormBody(string name)
+    {
+        GameObject go = Node(name, null, true, false);
+        go.tag = "TAG_HURC";
+        Mesh(go, "mat_hurc", new Vector3(6, 0.1f, 6));
+        Trigger(go, new Vector3(6, 1, 6));
+        go.AddComponent<Rigidbody>();
+        return go;
     }
 
     static void SetStormFields(HurcUpdate hu)

@@ -112,12 +112,8 @@ public static class Vungle
     static readonly HashSet<string> loaded = new HashSet<string>();
     public static event Action<string, AdFinishedEventArgs> onAdFinishedEvent;
 
-    public static void init(string appId, string[] placements)
-    {
+    public static void init(string appId, string[] placements) =>
         Host.Log("[video] init " + appId + " (" + string.Join(", ", placements) + ")");
-        loaded.Clear();
-        onAdFinishedEvent = null;
-    }
 
     public static void loadAd(string placementId) => loaded.Add(placementId);
 
