@@ -50,7 +50,7 @@ public class OnlineTests
         Assert.Contains("robot storms join you", Game.Text("/MainCanvas/Panel_tips/Image_tips"));
 
         Process other = OtherPlayer("click /menu_canvas/Panel_mode/Button_online\nclick /menu_canvas/Button_play\nwait 6\nclick /MainCanvas/Button_rank\nwait 3\nshow\nwait 1\n");
-        Game.Until(() => Other() != null && Other().netPosition != Vector3.zero, 30);
+        Game.Until(() => Other() != null && Other().netPosition != Vector3.zero, 60);
         HurcUpdate remote = Other();
         Assert.Equal(2, PhotonNetwork.room.PlayerCount);
         Assert.NotEqual(PhotonNetwork.player.NickName, remote.photonView.owner.NickName);

@@ -101,7 +101,6 @@ public static class Scenes
     {
         for (int i = 2; i <= 20; i++) Blank<AudioClip>("audio/audio_" + i.ToString("00"));
         for (int i = 2; i <= 6; i++) { Blank<Texture>("hur_" + i); Blank<Texture>("hur_" + i + "_st"); }
-        for (int i = 1; i <= 30; i++) Blank<Texture>("stuff/stuff_" + i);
         for (int i = 100; i <= 111; i++) Blank<Texture>("stuff/stuff_" + i);
         for (int i = 0; i < 24; i++) Host.RegisterAsset("uitext", new Sprite { name = "uitext_" + i });
         Mat("mat_city_0", new Color(0.8f, 0.8f, 0.75f));
