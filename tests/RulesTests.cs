@@ -7,14 +7,19 @@ using Xunit;
 
 public class RulesTests
 {
+    static float Field(ColorHSV c, string name) =>
+        (float)typeof(ColorHSV).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(c);
+
     [Fact]
     public void ColorHsvRoundTripsAndGreyHasNoSaturation()
     {
         var blue = new ColorHSV(new Color(0, 0, 1));
-        Assert.Equal(240f, (float)typeof(ColorHSV).GetField("h", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(blue));
+        Assert.Equal(240f, Field(blue, "h"));
         Color back = blue.ToColor();
         Assert.Equal((0f, 0f, 1f), (back.r, back.g, back.b));
-        Color grey = new ColorHSV(new Color(0.5f, 0.5f, 0.5f)).ToColor();
+        var greyHsv = new ColorHSV(new Color(0.5f, 0.5f, 0.5f));
+        Assert.Equal(0f, Field(greyHsv, "s"));
+        Color grey = greyHsv.ToColor();
         Assert.Equal((0.5f, 0.5f, 0.5f), (grey.r, grey.g, grey.b));
         Color yellowish = ColorHSV.GetRandomColor(60, 1, 1);
         Assert.Equal((1f, 1f, 0f), (yellowish.r, yellowish.g, yellowish.b));

@@ -16,7 +16,7 @@ public static class PhotonNetwork
     internal const byte EventInstantiate = 1, EventRpc = 2, EventSerialize = 3, EventDestroy = 4;
     /// <summary>The room server, "host:port"; the PHOTON_SERVER environment variable sets it.</summary>
     public static string ServerAddress = Environment.GetEnvironmentVariable("PHOTON_SERVER") ?? "127.0.0.1:5055";
-    public static float serializationInterval = 0.1f;
+    const float SerializationInterval = 0.1f;
 
     public static PhotonLogLevel logLevel = PhotonLogLevel.ErrorsOnly;
     public static bool autoJoinLobby, automaticallySyncScene, autoCleanUpPlayerObjects = true;
@@ -370,7 +370,7 @@ public static class PhotonNetwork
     static void Serialize()
     {
         if (offline || room == null || room.PlayerCount < 2 || Time.time < nextSerialize) return;
-        nextSerialize = Time.time + serializationInterval;
+        nextSerialize = Time.time + SerializationInterval;
         foreach (PhotonView view in views.Values.ToList())
         {
             if (view == null || !view.isMine || view.synchronization == ViewSynchronization.Off || !view.gameObject.activeInHierarchy) continue;

@@ -51,7 +51,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, true) { }
         /// <summary>Host helper: a UI object carries a RectTransform instead of a Transform.</summary>
         public GameObject(string name, bool rect) : this(name, rect, true) { }
@@ -82,13 +81,6 @@ namespace UnityEngine
             foreach (Component c in components)
                 if (c is T t && !c.isDestroyed) return t;
             return default;
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-                if (type.IsInstanceOfType(c) && !c.isDestroyed) return c;
-            return null;
         }
 
         public T[] GetComponents<T>()
@@ -214,7 +206,7 @@ namespace UnityEngine
 
     public enum Space { World, Self }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
@@ -224,11 +216,10 @@ namespace UnityEngine
         public Vector3 localPosition { get => localPos; set => localPos = value; }
         public Quaternion localRotation { get => localRot; set => localRot = value; }
         public Vector3 localScale { get => localScl; set => localScl = value; }
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent => parentTransform;
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.GetEnumerator();
 
         public Vector3 position
         {
@@ -246,7 +237,6 @@ namespace UnityEngine
 
         public Vector3 localEulerAngles
         {
-            get => localRot.eulerAngles;
             set => localRot = Quaternion.Euler(value);
         }
 
@@ -257,8 +247,6 @@ namespace UnityEngine
             Vector3 v = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
-
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {

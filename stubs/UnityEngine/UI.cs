@@ -44,7 +44,6 @@ namespace UnityEngine.UI
     public class Selectable : Behaviour
     {
         public ColorBlock colors;
-        public bool interactable = true;
     }
 
     public class Button : Selectable
