@@ -10,6 +10,15 @@ public class TitleTests
     static Color ButtonColor(string mode) =>
         GameObject.Find("/menu_canvas/Panel_mode/Button_" + mode).GetComponent<Button>().colors.normalColor;
 
+    /// <summary>Opens the keyboard with the button, types the text and presses done.</summary>
+    static void Type(string button, string text)
+    {
+        Game.Click(button);
+        TouchScreenKeyboard.current.text = text;
+        TouchScreenKeyboard.current.done = true;
+        Game.Step();
+    }
+
     [Fact]
     public void TitleOpensWithNameRoomRegionAndFirstLaunchCoins()
     {
@@ -81,10 +90,7 @@ public class TitleTests
         Game.Step();
         Assert.Equal(old, Game.Text("/menu_canvas/Button_player/Text_name"));
 
-        Game.Click("/menu_canvas/Button_player");
-        TouchScreenKeyboard.current.text = "ABCDEFGHIJKLMNOPQR";
-        TouchScreenKeyboard.current.done = true;
-        Game.Step();
+        Type("/menu_canvas/Button_player", "ABCDEFGHIJKLMNOPQR");
         Assert.Equal("ABCDEFGHIJKLMNOP", Game.Text("/menu_canvas/Button_player/Text_name"));
         Assert.Equal("ABCDEFGHIJKLMNOP", PlayerPrefs.GetString("hurc_myname"));
     }
@@ -101,10 +107,7 @@ public class TitleTests
         Game.Click("/menu_canvas/Panel_mode/Button_party");
         Assert.Equal(3, MenuNet.GameMode);
         Assert.Equal(ButtonColor("survival"), ButtonColor("online"));
-        Game.Click("/menu_canvas/Panel_mode/Button_room");
-        TouchScreenKeyboard.current.text = "stormchasers";
-        TouchScreenKeyboard.current.done = true;
-        Game.Step();
+        Type("/menu_canvas/Panel_mode/Button_room", "stormchasers");
         Assert.Equal("stormchasers", Game.Text("/menu_canvas/Panel_mode/Button_room"));
         Assert.Equal("stormchasers", PlayerPrefs.GetString("hurc_partyroom"));
 
