@@ -210,8 +210,7 @@ public static class PhotonNetwork
     {
         if (automaticallySyncScene && !offline && room != null && isMasterClient) Send(w => { w.Write((byte)6); w.Write(levelName); });
         isMessageQueueRunning = false;
-        Host.Log("[scene] load " + levelName);
-        Host.LoadScene(levelName);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
     }
 
     // ---- objects ----
