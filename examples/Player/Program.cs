@@ -84,7 +84,8 @@ public static class Program
         GameObject go = GameObject.Find(path);
         Button button = go == null ? null : go.GetComponent<Button>();
         if (button == null) { Console.WriteLine("no active button at " + path); return; }
-        button.onClick.Invoke();
+        try { button.onClick.Invoke(); }
+        catch (Exception e) { Host.Report(e); }
         Host.Step(FrameTime);
     }
 

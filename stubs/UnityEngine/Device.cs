@@ -235,10 +235,19 @@ namespace UnityEngine
 
     public static class Social
     {
-        public static ISocialPlatform Active { get; set; }
+        public static ISocialPlatform Active { get; set; } = new Local();
         public static ILocalUser localUser => Active.localUser;
         public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
         public static void ShowLeaderboardUI() => Active.ShowLeaderboardUI();
+
+        /// <summary>The default platform: no account, so it shows no leaderboard and reports no score.</summary>
+        class Local : ISocialPlatform, ILocalUser
+        {
+            public ILocalUser localUser => this;
+            public void Authenticate(Action<bool> callback) => callback(false);
+            public void ReportScore(long score, string board, Action<bool> callback) => callback(false);
+            public void ShowLeaderboardUI() { }
+        }
     }
 }
 
