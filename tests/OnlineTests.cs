@@ -8,7 +8,7 @@ using Xunit;
 
 public class OnlineTests
 {
-    /// <summary>Starts another Player that plays online against the test's servers.</summary>
+    /// <summary>Starts another Player that plays online against the test's servers; it waits for more commands until its input is closed.</summary>
     static Process OtherPlayer(string commands)
     {
         var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(System.AppContext.BaseDirectory, "Player.dll") + "\" --data \"" + Path.Combine(Path.GetTempPath(), "storm-tests", System.Guid.NewGuid().ToString("N")) + "\"")
@@ -17,12 +17,13 @@ public class OnlineTests
         info.Environment["http_proxy"] = "http://127.0.0.1:" + Game.ConfigPort;
         Process p = Process.Start(info);
         p.StandardInput.Write(commands);
-        p.StandardInput.Close();
+        p.StandardInput.Flush();
         return p;
     }
 
+    /// <summary>The other player's storm: one not owned here that is no robot.</summary>
     static HurcUpdate Other() =>
-        Game.Main.hurcList.Cast<GameObject>().Select(g => g.GetComponent<HurcUpdate>()).FirstOrDefault(h => h != null && h.photonView != null && !h.photonView.isMine);
+        Game.Main.hurcList.Cast<GameObject>().Select(g => g.GetComponent<HurcUpdate>()).FirstOrDefault(h => h != null && !(h is RobotUpdate) && h.photonView != null && !h.photonView.isMine);
 
     static MainManager OnlineRound()
     {
@@ -47,29 +48,43 @@ public class OnlineTests
         Storm().windSpeed = 500;
         Game.Run(12.2f);
         Assert.Equal(4, Host.FindActive<RobotUpdate>().Count());
-        Assert.Contains("robot storms join you", Game.Text("/MainCanvas/Panel_tips/Image_tips"));
+        Assert.Contains("robot storms join you", Tip());
 
-        Process other = OtherPlayer("click /menu_canvas/Panel_mode/Button_online\nclick /menu_canvas/Button_play\nwait 6\nclick /MainCanvas/Button_rank\nwait 3\nshow\nwait 1\n");
-        Game.Until(() => Other() != null && Other().netPosition != Vector3.zero, 60);
+        // The other Player joins and stays, its next commands held back, until the robots are
+        // cleared; the tip may come while its storm is still on its way.
+        Process other = OtherPlayer("click /menu_canvas/Panel_mode/Button_online\nclick /menu_canvas/Button_play\nwait 6\n");
+        bool joinTip = false;
+        Game.Until(() =>
+        {
+            joinTip |= Tip().Contains("A player joined");
+            return Other() != null && Other().netPosition != Vector3.zero;
+        }, 60);
         HurcUpdate remote = Other();
         Assert.Equal(2, PhotonNetwork.room.PlayerCount);
         Assert.NotEqual(PhotonNetwork.player.NickName, remote.photonView.owner.NickName);
         Assert.IsType<float>(remote.photonView.owner.CustomProperties["myColor"]);
+        Game.Until(() => (joinTip |= Tip().Contains("A player joined")) && Host.FindActive<RobotUpdate>().Count() == 0, 13);
+
+        // The other's ranking, read before the storms fight, lists this player.
+        other.StandardInput.Write("click /MainCanvas/Button_rank\nwait 3\nshow\nwait 1\n");
+        other.StandardInput.Close();
+        string output = "";
+        for (string line; (line = other.StandardOutput.ReadLine()) != null && line != "> wait 1";) output += line + "\n";
+        Assert.Contains("Text_rname: " + PhotonNetwork.player.NickName, output);
 
         // A fight between the two storms is told to every copy.
         mm.mineHurc.GetComponent<PhotonView>().RPC("hurcTrigger", PhotonTargets.All, true);
         Assert.True(Storm().isFighting);
 
-        Game.Until(() => Host.FindActive<RobotUpdate>().Count() == 0, 13);
-        Assert.Contains("A player joined", Game.Text("/MainCanvas/Panel_tips/Image_tips"));
-
-        string output = other.StandardOutput.ReadToEnd();
+        output += other.StandardOutput.ReadToEnd();
         other.WaitForExit();
         Assert.DoesNotContain("[exception]", output);
-        Assert.Contains("Text_rname: " + PhotonNetwork.player.NickName, output);
         Game.Until(() => Other() == null);
         Assert.Equal(1, PhotonNetwork.room.PlayerCount);
     }
+
+    /// <summary>The shown tip, or nothing while the tip panel is hidden.</summary>
+    static string Tip() => GameObject.Find("/MainCanvas/Panel_tips/Image_tips") == null ? "" : Game.Text("/MainCanvas/Panel_tips/Image_tips");
 
     static HurcUpdate Storm() => Game.Main.mineHurc.GetComponent<HurcUpdate>();
 
