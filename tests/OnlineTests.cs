@@ -54,16 +54,17 @@ public class OnlineTests
         // cleared; the tip may come while its storm is still on its way.
         Process other = OtherPlayer("click /menu_canvas/Panel_mode/Button_online\nclick /menu_canvas/Button_play\nwait 6\n");
         bool joinTip = false;
+        bool JoinTipSeen() => joinTip |= Tip().Contains("A player joined");
         Game.Until(() =>
         {
-            joinTip |= Tip().Contains("A player joined");
+            JoinTipSeen();
             return Other() != null && Other().netPosition != Vector3.zero;
         }, 60);
         HurcUpdate remote = Other();
         Assert.Equal(2, PhotonNetwork.room.PlayerCount);
         Assert.NotEqual(PhotonNetwork.player.NickName, remote.photonView.owner.NickName);
         Assert.IsType<float>(remote.photonView.owner.CustomProperties["myColor"]);
-        Game.Until(() => (joinTip |= Tip().Contains("A player joined")) && Host.FindActive<RobotUpdate>().Count() == 0, 13);
+        Game.Until(() => JoinTipSeen() && Host.FindActive<RobotUpdate>().Count() == 0, 13);
 
         // The other's ranking, read before the storms fight, lists this player.
         other.StandardInput.Write("click /MainCanvas/Button_rank\nwait 3\nshow\nwait 1\n");
