@@ -192,6 +192,10 @@ public class HurcControls : MonoBehaviour
 
 			Vector3 moveDirection = imageCtrlHurc.GetChild(0).position - imageCtrlHurc.position;
 			float distance = moveDirection.magnitude;
+			if (Mathf.Approximately(distance, 0)) {
+				hurcUpdate.moveSpeedScale = 0;
+				return;
+			}
 			Vector3 unitVec =  moveDirection / distance;
 			hurcUpdate.moveDirection = new Vector3(unitVec.x, 0, unitVec.y);
 			hurcUpdate.moveSpeedScale = distance / ctrlCircleRadius;

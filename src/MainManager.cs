@@ -272,7 +272,11 @@ public class MainManager : Photon.PunBehaviour {
 
 					bool validraw = true;
 					for(int l=0; l < landBC.Length; l ++) {
-						if(landBC[l].bounds.Contains(playerPos)) {
+						Bounds bs = landBC[l].bounds;
+						Vector3 c_pos = bs.center;
+						c_pos.x = c_pos.x - earth.transform.position.x;
+						bs.center = c_pos;
+						if(bs.Contains(playerPos)) {
 							validraw = false;
 							break;
 						}

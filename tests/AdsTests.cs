@@ -29,6 +29,7 @@ public class AdsTests
     {
         Game.Start();
         Game.Survival();
+        Assert.True(Game.Logged("[video] init YOUR_VUNGLE_ANDROID_APP_ID"));
         Game.Main.gameOver();
         Game.Run(2.1f);
         Assert.Null(GameObject.Find("/MainCanvas/Panel_gameover/Panel_board"));

@@ -106,6 +106,7 @@ public class RoundTests
         MainManager mm = QuietRound();
         Input.Press(new Vector2(640, 360));
         Game.Step();
+        Assert.False(float.IsNaN(Storm.moveDirection.x));
         Input.Press(new Vector2(640, 300));
         Game.Run(0.5f);
         Assert.Equal(new Vector3(0, 0, -1), Storm.moveDirection);
