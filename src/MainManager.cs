@@ -299,7 +299,7 @@ public class MainManager : Photon.PunBehaviour {
 				countObjMycloud ++;
 			}
 
-			for(int iBarak=0; iBarak < MAX_CITY; iBarak ++) {
+			for(int iLoopCity=0; iLoopCity < MAX_CITY; iLoopCity ++) {
 				Vector3 cityPos;
 				// The integer Random.Range excludes its upper bound and starts at 2, so the first
 				// two land colliders never host a town. The earth needs at least three
@@ -592,7 +592,7 @@ public class MainManager : Photon.PunBehaviour {
 			// towns exist. For example, 18*16/2 = 144 blocks. Each refill adds MAX_CITY/3 towns, 6
 			// for 18.
 			if(countObjCityBlock < (MAX_CITY*16/2)) {
-				for(int iBarak=0, bMAX = MAX_CITY/3; iBarak < bMAX; iBarak ++) {
+				for(int iLoopCity=0, bMAX = MAX_CITY/3; iLoopCity < bMAX; iLoopCity ++) {
 					Vector3 cityPos;
 					Bounds bss = landBC[ Random.Range(2, landBC.Length) ].bounds;
 					Vector3 min = bss.min;

@@ -208,19 +208,19 @@ public class MycloudUpdate : MonoBehaviour {
         }
 
         // Average over live storms only; returns the cloud's own position if none remain.
-        float numRange = 0;
+        float count = 0;
         Vector3 sumPoint = Vector3.zero;
         for (int i = 0; i < hurcList.Count; i++)
         {
             if ((GameObject)hurcList[i] != null)
             {
                 sumPoint += ((GameObject)hurcList[i]).transform.position;
-                numRange++;
+                count++;
             }
         }
-        if (numRange > 0)
+        if (count > 0)
         {
-            return sumPoint / numRange;
+            return sumPoint / count;
         }
         else
         {

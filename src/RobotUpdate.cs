@@ -269,31 +269,31 @@ public class RobotUpdate : HurcUpdate
                         {
                             if (windSpeed > otherUpdate.windSpeed)
                             {
-                                float n1 = hurcProperty.y * hurcProperty.z;
-                                float n2 = otherUpdate.hurcProperty.y * otherUpdate.hurcProperty.z;
-                                if (n1 > n2)
+                                float pvp = hurcProperty.y * hurcProperty.z;
+                                float pvpE = otherUpdate.hurcProperty.y * otherUpdate.hurcProperty.z;
+                                if (pvp > pvpE)
                                 {
                                     // Absorbing a weaker storm: gain is 0.1 times max(other wind /
-                                    // 100, 1), scaled up by the product gap. E.g. other at 150, n1
-                                    // - n2 = 1: 0.1 * 1.5 * 2 = 0.3.
-                                    addSpeed += 0.1f * Mathf.Max((otherUpdate.windSpeed / 100.0f), 1.0f) * (n1 - n2 + 1.0f);
+                                    // 100, 1), scaled up by the product gap. E.g. other at 150,
+                                    // pvp - pvpE = 1: 0.1 * 1.5 * 2 = 0.3.
+                                    addSpeed += 0.1f * Mathf.Max((otherUpdate.windSpeed / 100.0f), 1.0f) * (pvp - pvpE + 1.0f);
                                 }
                                 else
                                 {
-                                    addSpeed += 0.1f * Mathf.Max((otherUpdate.windSpeed / 100.0f), 1.0f) / (n2 - n1 + 1.0f);
+                                    addSpeed += 0.1f * Mathf.Max((otherUpdate.windSpeed / 100.0f), 1.0f) / (pvpE - pvp + 1.0f);
                                 }
                             }
                             else if (windSpeed < otherUpdate.windSpeed)
                             {
-                                float n1 = hurcProperty.y * hurcProperty.z;
-                                float n2 = otherUpdate.hurcProperty.y * otherUpdate.hurcProperty.z;
-                                if (n1 < n2)
+                                float pvp = hurcProperty.y * hurcProperty.z;
+                                float pvpE = otherUpdate.hurcProperty.y * otherUpdate.hurcProperty.z;
+                                if (pvp < pvpE)
                                 {
-                                    addSpeed -= 0.1f * Mathf.Max((windSpeed / 100.0f), 1.0f) * (n2 - n1 + 1.0f);
+                                    addSpeed -= 0.1f * Mathf.Max((windSpeed / 100.0f), 1.0f) * (pvpE - pvp + 1.0f);
                                 }
                                 else
                                 {
-                                    addSpeed -= 0.1f * Mathf.Max((windSpeed / 100.0f), 1.0f) / (n1 - n2 + 1.0f);
+                                    addSpeed -= 0.1f * Mathf.Max((windSpeed / 100.0f), 1.0f) / (pvp - pvpE + 1.0f);
                                 }
                             }
                         }
@@ -333,40 +333,40 @@ public class RobotUpdate : HurcUpdate
                 {
                     if (windSpeed <= HURC_WINDS_OVER)
                     {
-                        // k runs 0 to 1 across the minimum-to-over size range, so k2 runs 1 to 3;
-                        // above the over threshold k2 continues from 3 to 5, keeping the wave
-                        // effect continuous where the ranges meet.
-                        float k = (transform.localScale.x - HURC_MIN_SIZE) / (HURC_OVER_SIZE - HURC_MIN_SIZE);
-                        float k2 = 1.0f + 2.0f * k;
+                        // psuBase runs 0 to 1 across the minimum-to-over size range, so psuRate
+                        // runs 1 to 3; above the over threshold psuRate continues from 3 to 5,
+                        // keeping the wave effect continuous where the ranges meet.
+                        float psuBase = (transform.localScale.x - HURC_MIN_SIZE) / (HURC_OVER_SIZE - HURC_MIN_SIZE);
+                        float psuRate = 1.0f + 2.0f * psuBase;
                         ParticleSystem ps = wavePS;
                         ParticleSystem.MainModule main = ps.main;
-                        main.startSpeed = 0.4f * k2;
+                        main.startSpeed = 0.4f * psuRate;
                         ParticleSystem.MinMaxCurve size = main.startSize;
-                        size.constantMin = 3.0f * k2;
-                        size.constantMax = 4.0f * k2;
+                        size.constantMin = 3.0f * psuRate;
+                        size.constantMax = 4.0f * psuRate;
                         main.startSize = size;
-                        main.maxParticles = (int)(20.0f * k2);
+                        main.maxParticles = (int)(20.0f * psuRate);
                         ParticleSystem.EmissionModule em = ps.emission;
-                        em.rateOverTime = 12.0f * k2;
+                        em.rateOverTime = 12.0f * psuRate;
                         ParticleSystem.ShapeModule sm = ps.shape;
-                        sm.radius = 0.4f * k2;
+                        sm.radius = 0.4f * psuRate;
                     }
                     else
                     {
-                        float k = (transform.localScale.x - HURC_OVER_SIZE) / (HURC_MAX_SIZE - HURC_OVER_SIZE);
-                        float k2 = 3.0f + 2.0f * k;
+                        float psuBase = (transform.localScale.x - HURC_OVER_SIZE) / (HURC_MAX_SIZE - HURC_OVER_SIZE);
+                        float psuRate = 3.0f + 2.0f * psuBase;
                         ParticleSystem ps = wavePS;
                         ParticleSystem.MainModule main = ps.main;
-                        main.startSpeed = 0.4f * k2;
+                        main.startSpeed = 0.4f * psuRate;
                         ParticleSystem.MinMaxCurve size = main.startSize;
-                        size.constantMin = 3.0f * k2;
-                        size.constantMax = 4.0f * k2;
+                        size.constantMin = 3.0f * psuRate;
+                        size.constantMax = 4.0f * psuRate;
                         main.startSize = size;
                         main.maxParticles = 60;
                         ParticleSystem.EmissionModule em = ps.emission;
-                        em.rateOverTime = 12.0f * k2;
+                        em.rateOverTime = 12.0f * psuRate;
                         ParticleSystem.ShapeModule sm = ps.shape;
-                        sm.radius = 0.4f * k2;
+                        sm.radius = 0.4f * psuRate;
                     }
                     lastPsuScaleX = transform.localScale.x;
                     psuTimestamp = 0.0f;
@@ -417,19 +417,19 @@ public class RobotUpdate : HurcUpdate
         {
             // E.g. a gain of 10% of the min-to-over wind span grows scale by 10% of the
             // min-to-over size span and cuts spin and speed by 10% of their spans.
-            float k = value / (HURC_WINDS_OVER - HURC_WINDS_MIN);
-            float newScale = k * (HURC_OVER_SIZE - HURC_MIN_SIZE) + transform.localScale.x;
+            float delta = value / (HURC_WINDS_OVER - HURC_WINDS_MIN);
+            float newScale = delta * (HURC_OVER_SIZE - HURC_MIN_SIZE) + transform.localScale.x;
             transform.localScale = new Vector3(newScale, 1.0f, newScale);
-            rotateSpeed -= k * (HURC_MAX_RSPEED - HURC_OVER_RSPEED);
-            moveSpeed -= k * (HURC_MAX_MSPEED - HURC_OVER_MSPEED);
+            rotateSpeed -= delta * (HURC_MAX_RSPEED - HURC_OVER_RSPEED);
+            moveSpeed -= delta * (HURC_MAX_MSPEED - HURC_OVER_MSPEED);
         }
         else
         {
-            float k = value / (HURC_WINDS_MAX - HURC_WINDS_OVER);
-            float newScale = k * (HURC_MAX_SIZE - HURC_OVER_SIZE) + transform.localScale.x;
+            float delta = value / (HURC_WINDS_MAX - HURC_WINDS_OVER);
+            float newScale = delta * (HURC_MAX_SIZE - HURC_OVER_SIZE) + transform.localScale.x;
             transform.localScale = new Vector3(newScale, 1.0f, newScale);
-            rotateSpeed -= k * (HURC_OVER_RSPEED - HURC_MIN_RSPEED);
-            moveSpeed -= k * (HURC_OVER_MSPEED - HURC_MIN_MSPEED);
+            rotateSpeed -= delta * (HURC_OVER_RSPEED - HURC_MIN_RSPEED);
+            moveSpeed -= delta * (HURC_OVER_MSPEED - HURC_MIN_MSPEED);
         }
     }
 
@@ -466,19 +466,19 @@ public class RobotUpdate : HurcUpdate
 
         if (windSpeed <= HURC_WINDS_OVER)
         {
-            float k = (windSpeed - HURC_WINDS_MIN) / (HURC_WINDS_OVER - HURC_WINDS_MIN);
-            netScaleX = k * (HURC_OVER_SIZE - HURC_MIN_SIZE) + HURC_MIN_SIZE;
+            float delta = (windSpeed - HURC_WINDS_MIN) / (HURC_WINDS_OVER - HURC_WINDS_MIN);
+            netScaleX = delta * (HURC_OVER_SIZE - HURC_MIN_SIZE) + HURC_MIN_SIZE;
             transform.localScale = new Vector3(netScaleX, 1.0f, netScaleX);
-            rotateSpeed = HURC_MAX_RSPEED - k * (HURC_MAX_RSPEED - HURC_OVER_RSPEED);
-            moveSpeed = HURC_MAX_MSPEED - k * (HURC_MAX_MSPEED - HURC_OVER_MSPEED);
+            rotateSpeed = HURC_MAX_RSPEED - delta * (HURC_MAX_RSPEED - HURC_OVER_RSPEED);
+            moveSpeed = HURC_MAX_MSPEED - delta * (HURC_MAX_MSPEED - HURC_OVER_MSPEED);
         }
         else
         {
-            float k = (windSpeed - HURC_WINDS_OVER) / (HURC_WINDS_MAX - HURC_WINDS_OVER);
-            netScaleX = k * (HURC_MAX_SIZE - HURC_OVER_SIZE) + HURC_OVER_SIZE;
+            float delta = (windSpeed - HURC_WINDS_OVER) / (HURC_WINDS_MAX - HURC_WINDS_OVER);
+            netScaleX = delta * (HURC_MAX_SIZE - HURC_OVER_SIZE) + HURC_OVER_SIZE;
             transform.localScale = new Vector3(netScaleX, 1.0f, netScaleX);
-            rotateSpeed = HURC_OVER_RSPEED - k * (HURC_OVER_RSPEED - HURC_MIN_RSPEED);
-            moveSpeed = HURC_OVER_MSPEED - k * (HURC_OVER_MSPEED - HURC_MIN_MSPEED);
+            rotateSpeed = HURC_OVER_RSPEED - delta * (HURC_OVER_RSPEED - HURC_MIN_RSPEED);
+            moveSpeed = HURC_OVER_MSPEED - delta * (HURC_OVER_MSPEED - HURC_MIN_MSPEED);
         }
     }
 
