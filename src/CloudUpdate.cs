@@ -137,9 +137,7 @@ public class CloudUpdate : Photon.PunBehaviour {
     }
 
     public override void OnPhotonInstantiate(PhotonMessageInfo info){
-        float newMoveSpeed = (float) this.photonView.instantiationData [0];
-        float newEularAngle = (float) this.photonView.instantiationData [1];
-        moveSpeed = newMoveSpeed;
-        transform.localEulerAngles = new Vector3 (0, newEularAngle, 0);
+        moveSpeed = (float) this.photonView.instantiationData [0];
+        transform.localEulerAngles = new Vector3 (0, (float) this.photonView.instantiationData [1], 0);
     }
 }

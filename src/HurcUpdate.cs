@@ -141,7 +141,7 @@ public class HurcUpdate : MonoBehaviour
         earthEast = GameObject.Find("/earth_east");
         posInEarth = transform.localPosition;
 
-        labelName = (Instantiate(preLabelName, Vector3.zero, Quaternion.identity) as GameObject).transform;
+        labelName = Instantiate(preLabelName, Vector3.zero, Quaternion.identity).transform;
         labelName.SetParent (GameObject.Find("/MainCanvas/Name_layer").transform, false);
 
         Vector3 rolePosition = transform.position;
@@ -630,7 +630,7 @@ public class HurcUpdate : MonoBehaviour
                                     mainManager.addKilled(1);
                                     mainManager.addScore(points);
 
-                                    Transform labelScore = (Instantiate(mainManager.preLabelScore, tempObj.transform.position, Quaternion.identity) as GameObject).transform;
+                                    Transform labelScore = Instantiate(mainManager.preLabelScore, tempObj.transform.position, Quaternion.identity).transform;
                                     labelScore.GetComponent<Text>().text = "+" + points;
                                     labelScore.GetComponent<Text>().fontSize = 20;
                                     labelScore.GetComponent<LabelScoreUpdate>().TextColor = hurcUpdate.myColor;

@@ -170,7 +170,7 @@ public class MainManager : Photon.PunBehaviour {
 				} else {
 					// In offline play the configured coin count is cut to a third, truncated. For
 					// example, 26 becomes 8. This replaces the offline value of 10 set in Awake.
-					MAX_COIN = (int)(((float)MAX_COIN) / 3f);
+					MAX_COIN = (int)(MAX_COIN / 3f);
 				}
 
 				if(Debug.isDebugBuild) {
@@ -247,9 +247,9 @@ public class MainManager : Photon.PunBehaviour {
 			if(Debug.isDebugBuild) {
 				// The int data value is drawn from 2 to 6. The bool is true when the spawn lies at
 				// z >= 0.
-				playerObj = PhotonNetwork.Instantiate("pre_hurc", playerPos, Quaternion.Euler(0,0,0), 0, new object[] {Random.Range(2, 7), (playerPos.z>=0)?true:false});
+				playerObj = PhotonNetwork.Instantiate("pre_hurc", playerPos, Quaternion.identity, 0, new object[] {Random.Range(2, 7), playerPos.z>=0});
 			} else {
-				playerObj = PhotonNetwork.Instantiate("pre_hurc", playerPos, Quaternion.Euler(0,0,0), 0, new object[] {Random.Range(2, 7), (playerPos.z>=0)?true:false});
+				playerObj = PhotonNetwork.Instantiate("pre_hurc", playerPos, Quaternion.identity, 0, new object[] {Random.Range(2, 7), playerPos.z>=0});
 			}
 
 			Camera.main.GetComponent<CameraFollow>().MyHurc = playerObj;

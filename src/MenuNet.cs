@@ -53,7 +53,7 @@ public class MenuNet : Photon.PunBehaviour
         PhotonNetwork.automaticallySyncScene = true;
         PhotonNetwork.autoCleanUpPlayerObjects = true;
         // Reseeds from the engine's own random value.
-        UnityEngine.Random.InitState((int)UnityEngine.Random.Range(1, 999999));
+        UnityEngine.Random.InitState(UnityEngine.Random.Range(1, 999999));
 
         MenuButtonClick.loadGooglePlay();
     }
